@@ -1,0 +1,220 @@
+using FiscalPrint.Config;
+using FiscalPrint.DataBases;
+using FiscalPrint.Exceptions;
+using FiscalPrint.Logger;
+using FiscalPrint.Printers;
+using FiscalPrint.Wrappers;
+using KafkaQueue.Clients;
+using KafkaQueue.Implementations;
+using LocalPrinting.Printers;
+using LocalPrinting.Utils;
+using LocalPrinting.Wrappers;
+using Newtonsoft.Json;
+using System;
+using System.Drawing.Printing;
+using System.IO;
+using System.Text;
+
+namespace LocalPrinting.Clients
+{
+    public class KafkaListener : KafkaQueue.Implementations.IConsumer
+    {
+        private LocalPrintingConfigValues _configValues;
+        private KafkaSender _sender;
+        private PrinterManager _printerManager;
+
+        public IReceiverWrapper GetWrapper(string key, byte[] value)
+        {
+            string buffer = Encoding.UTF8.GetString(value);
+
+            IReceiverWrapper document = null;
+
+            if(key.Equals("fiscal_printer_document"))
+            {
+                DocumentReceiver docItem = JsonConvert.DeserializeObject<DocumentReceiver>(buffer);
+                docItem.SetDocumentKey(key);
+                LoggerManager.GetInstance().Information("Document: " + docItem.invoice.document_no);
+                document = docItem;
+            }
+            else if(key.Equals("fiscal_printer_report"))
+            {
+                ReportReceiver reportItem = JsonConvert.DeserializeObject<ReportReceiver>(buffer);
+                reportItem.SetDocumentKey(key);
+                LoggerManager.GetInstance().Information("Report: " + reportItem.document_type);
+                document = reportItem;
+            }
+            else if (key.Equals("fiscal_printer_setup"))
+            {
+                SetupReceiver setupItem = JsonConvert.DeserializeObject<SetupReceiver>(buffer);
+                setupItem.SetDocumentKey(key);
+                LoggerManager.GetInstance().Information("Setup: " + setupItem.type);
+                document = setupItem;
+            }
+            else if (key.Equals("print_queue_document"))
+            {
+                PDFDocument setupItem = JsonConvert.DeserializeObject<PDFDocument>(buffer);
+                setupItem.SetDocumentKey(key);
+                LoggerManager.GetInstance().Information("Document: " + setupItem.GetDocumentName());
+                document = setupItem;
+            }
+            else LoggerManager.GetInstance().Error("Unsupported type: " + key);
+
+            return document;
+        }
+
+        public void ProcessDocument(IReceiverWrapper document)
+        {
+            int invoiceId = -1;
+
+            IPrinter printer = null;
+
+            try
+            {
+                if (typeof(DocumentReceiver).IsInstanceOfType(document))
+                {
+                    DocumentReceiver receiver = (DocumentReceiver)document;
+
+                    invoiceId = DatabaseManager.GetInstance().SaveInvoice(receiver);
+
+                    if (!DatabaseManager.GetInstance().IsPrintedInvoice(receiver.invoice.document_uuid) || receiver.invoice.force_printing)
+                    {//check if must force printing
+                        GeneralUtils.ValidatePrinter(receiver.GetPrinterName());
+
+                        printer = _printerManager.GetPrinter(receiver.GetPrinterModel());
+
+                        printer.OpenPort(_printerManager.GetValidPortName(receiver.GetPortName()));
+
+                        DocumentSender sender = printer.PrintDocument(receiver);
+
+                        if (sender != null)
+                        {
+                            DatabaseManager.GetInstance().SavePrinterResponse(PrinterResponse.GetInstance()
+                                .WithIsError(false)
+                                .WithInvoiceId(invoiceId)
+                                .WithLastDocumentNo(sender.GetDocumentNo())
+                                .WithPrinterName(sender.GetPrinterName())
+                                .WithPrintDate(sender.GetPrintDate())
+                                .WithFiscalPrinterNo(sender.GetPrinterNo())
+                                .WithResult("Ok"));
+
+                            if (sender.GetTopicName() == null) sender.SetTopicName(_configValues.GetServerQueueName() + "-response");
+
+                            _sender.Send(sender);
+                        }
+                    }
+                    else LoggerManager.GetInstance().Warning("Document " + receiver.invoice.document_uuid + " already printed");
+                }
+                else if(typeof(ReportReceiver).IsInstanceOfType(document))
+                {
+                    ReportReceiver report = (ReportReceiver)document;
+
+                    GeneralUtils.ValidatePrinter(report.GetPrinterName());
+
+                    printer = _printerManager.GetPrinter(report.GetPrinterModel());
+
+                    printer.OpenPort(_printerManager.GetValidPortName(report.GetPortName()));
+
+                    ReportSender sender = printer.PrintReport(report);
+
+                    if (sender.GetTopicName() == null) sender.SetTopicName(_configValues.GetServerQueueName() + "-response");
+
+                    _sender.Send(sender);
+                }
+                else if (typeof(SetupReceiver).IsInstanceOfType(document))
+                {
+                    SetupReceiver setup = (SetupReceiver)document;
+
+                    if (setup.type == null || !setup.type.Equals("firmware_set_values"))
+                        GeneralUtils.ValidatePrinter(setup.GetPrinterName());
+
+                    LoggerManager.GetInstance().Information("Port: " + setup.GetPortName());
+
+                    printer = _printerManager.GetPrinter(setup.GetPrinterModel());
+
+                    printer.OpenPort(_printerManager.GetValidPortName(setup.GetPortName()));
+
+                    StatusSender sender = printer.Setup(((SetupReceiver)document));
+
+                    LoggerManager.GetInstance().Information("Setup Type[" + setup.type +
+                        "], Printer Name[" + setup.GetPrinterName() +
+                        "], Firmware Version[" + setup.firmware_version + "]");
+
+                    if (setup.type != null && setup.type.Equals("firmware_set_values"))
+                    {
+                        DatabaseManager.GetInstance().SavePrinter(FiscalPrint.Printers.Printer.GetInstance()
+                                .WithSerialNo(setup.GetPrinterName())
+                                .WithName(setup.GetPrinterName())
+                                .WithFirmwareVersion(setup.firmware_version));
+                    }
+                    if (sender.GetTopicName() == null) sender.SetTopicName(_configValues.GetServerQueueName() + "-response");
+
+                    _sender.Send(sender);
+                }
+                else if (typeof(PDFDocument).IsInstanceOfType(document))
+                {
+                    PDFDocument setupItem = (PDFDocument)document;
+
+                    LoggerManager.GetInstance().Information("Document To Print = {" + setupItem.GetDocumentName() + "}");
+                    LoggerManager.GetInstance().Information("Printer Name = {" + setupItem.GetPortName() + "}");
+
+                    string b64_document_value = setupItem.GetDocument();
+                    string printer_name = setupItem.GetPortName();
+                    string document_name = PrinterUtils.GetOnlyValueAndName(setupItem.GetDocumentName());
+
+                    LoggerManager.GetInstance().Information(document_name);
+
+                    String tempPath = System.IO.Path.GetTempPath();
+
+                    MemoryStream document_buffer = new MemoryStream(Convert.FromBase64String(b64_document_value));
+
+                    using (var fileStream = File.Create(tempPath + document_name))
+                    {
+                        byte[] bytes = Convert.FromBase64String(b64_document_value);
+                        // Write to the file
+                        fileStream.Write(bytes, 0, bytes.Length);
+                    }
+
+                    // Load the PDF file and create a new PrintDocument to print it
+                    PrintDocument document3 = (PrintDocument)new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(Patagames.Pdf.Net.PdfDocument.Load(tempPath + document_name));
+
+                    PrintController printController = new StandardPrintController();
+                    document3.PrintController = printController;
+
+                    document3.Print();
+                }
+                else LoggerManager.GetInstance().Error("Unsupported type");
+                
+                return;
+            }
+            catch (Exception exc)
+            {
+                DatabaseManager.GetInstance().SavePrinterResponse(PrinterResponse.GetInstance()
+                                .WithIsError(true)
+                                .WithInvoiceId(invoiceId)
+                                .WithResult(exc.Message));
+
+                LoggerManager.GetInstance().Error(exc.Message);
+                LoggerManager.GetInstance().Error(exc.StackTrace);
+                try
+                {
+                    if (printer != null) printer.ClosePort();
+                }
+                catch(Exception e1)
+                {
+                    LoggerManager.GetInstance().Error(e1.Message);
+                }
+            }
+            finally
+            {
+                if(printer != null) printer.ClosePort();
+            }
+        }
+
+        public void SetPrinterConfigValues(LocalPrintingConfigValues configValues)
+        {
+            _configValues = configValues;
+            _printerManager = new PrinterManager(_configValues);
+            _sender = new KafkaSender(_configValues);
+        }
+    }
+}
