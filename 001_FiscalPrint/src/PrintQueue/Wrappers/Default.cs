@@ -4,9 +4,6 @@ using FiscalPrint.Printers;
 
 using FiscalPrint.Config;
 
-using KafkaQueue.Consumers;
-using KafkaQueue.Helpers;
-using KafkaQueue.Utils;
 using KafkaQueue.Implementations;
 
 namespace PrintQueue.Wrappers

@@ -1,6 +1,5 @@
 using FiscalPrint.Config;
 using FiscalPrint.DataBases;
-using FiscalPrint.Exceptions;
 using FiscalPrint.Logger;
 using FiscalPrint.Printers;
 using FiscalPrint.Wrappers;

@@ -78,7 +78,7 @@ namespace LocalPrinting.PnP
             PnPDriverLoader.GetInstance().LoadStatus(PnPUtils.STATUS_REQUEST_N);
             // The status is a comma-separated list. Index 3 holds the printer status, 9 the
             // document number and 11 the closing number. Fewer than 12 fields throw
-            // IndexOutOfRangeException, and a non-integer field 9 makes Convert.ToInt32 throw
+            // IndexOutOfRangeException, and a non-integer field 3 makes Convert.ToInt32 throw
             // FormatException.
             String[] lastStatus = PnPDriverLoader.GetInstance().GetLastResult().Split(',');
 
@@ -89,7 +89,7 @@ namespace LocalPrinting.PnP
 
             sender.AddValue("printer_status", lastStatus[3]);
             sender.AddValue("printer_status_complete", lastStatus);
-            sender.AddValue("printer_status_message", PnPUtils.GetPrinterMessage(Convert.ToInt32(lastStatus[9])));
+            sender.AddValue("printer_status_message", PnPUtils.GetPrinterMessage(Convert.ToInt32(lastStatus[3])));
 
             LoggerManager.GetInstance().Information(sender.GetValue("printer_status") + "");
             LoggerManager.GetInstance().Information(sender.GetValue("printer_status_complete") + "");
@@ -392,7 +392,7 @@ namespace LocalPrinting.PnP
             LoggerManager.GetInstance().Information("Report Result: " + result);
 
 
-            return null;
+            return new ReportSender();
         }
 
         public void SendCommand(String command)
@@ -434,7 +434,7 @@ namespace LocalPrinting.PnP
 
                     sender.AddValue("printer_status", lastStatus[3]);
                     sender.AddValue("printer_status_complete", lastStatus);
-                    sender.AddValue("printer_status_message", PnPUtils.GetPrinterMessage(Convert.ToInt32(lastStatus[9])));
+                    sender.AddValue("printer_status_message", PnPUtils.GetPrinterMessage(Convert.ToInt32(lastStatus[3])));
 
                     LoggerManager.GetInstance().Information(sender.GetLastInvoiceNo());
                     LoggerManager.GetInstance().Information(sender.GetLastCreditMemoNo());

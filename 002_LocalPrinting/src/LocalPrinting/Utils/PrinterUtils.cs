@@ -6,13 +6,13 @@ using System.Globalization;
 
 namespace LocalPrinting.Utils
 {
-    public class PrinterUtils
+    public static class PrinterUtils
     {
 
         /// <summary>
         /// PadLeft never truncates: "12345" padded to 3 stays "12345". A null text throws.
         /// </summary>
-        public static String LeftPadding(String text, int length, char padd)
+        public static String LeftPadding(this String text, int length, char padd)
         {
             return text.PadLeft(length, padd);
         }
@@ -51,7 +51,7 @@ namespace LocalPrinting.Utils
                     .ToArray());
             return Regex.Replace(result, "[^a-zA-Z0-9]", string.Empty);
         }
-        public static String GetOnlyValueAndName(String value)
+        public static String GetOnlyValueAndName(this String value)
         {
             if (value == null || value.Trim().Length == 0)
                 return value;
@@ -66,7 +66,7 @@ namespace LocalPrinting.Utils
             return Regex.Replace(result, "[^a-zA-Z0-9 -.]", string.Empty);
         }
 
-        public static String CutString(String text, int length)
+        public static String CutString(this String text, int length)
         {
             if (text == null)
                 return text;
@@ -75,7 +75,7 @@ namespace LocalPrinting.Utils
             return text.Substring(0, newLength);
         }
 
-        public Boolean IsNumeric(String value)
+        public static Boolean IsNumeric(String value)
         {
             if (value == null || value.Trim().Length == 0)
                 return false;
