@@ -6,7 +6,7 @@
  * setting PNP_JOURNAL names (else pnpdriver-journal.txt). It counts the documents and Z closings
  * made. PFestatus("N") then PFultimo gives the status as comma-separated fields:
  *   0 request, 1 serial, 2 date, 3 status (0 ready, 1 fiscal document open), 4 time,
- *   5 lines of the open document, 6 non-fiscal documents, 7 X reports, 8 cancelled documents,
+ *   5 lines of the last document, 6 non-fiscal documents, 7 X reports, 8 cancelled documents,
  *   9 last invoice, 10 last credit memo, 11 Z closings.
  */
 #include <stdarg.h>

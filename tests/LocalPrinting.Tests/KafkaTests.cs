@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace LocalPrinting.Tests
@@ -30,14 +31,14 @@ namespace LocalPrinting.Tests
         }
 
         [Fact]
-        public void ASetupMessageIsAnsweredOnTheResponseTopic()
+        public async Task ASetupMessageIsAnsweredOnTheResponseTopic()
         {
             Service.Start(new JObject { ["start_mode"] = "", ["server"] = new JObject { ["bootstrap_servers"] = servers } });
 
             using (IProducer<string, string> producer = new ProducerBuilder<string, string>(new ProducerConfig { BootstrapServers = servers }).Build())
             {
-                producer.ProduceAsync("local_printing", new Message<string, string> { Key = "no_such_job", Value = "{}" }).Wait();
-                producer.ProduceAsync("local_printing", new Message<string, string> { Key = "fiscal_printer_setup", Value = "{\"printer_name\":\"KAFKA-1\",\"printer_model\":\"hka_80\",\"type\":\"firmware_set_values\",\"firmware_version\":\"V01\"}" }).Wait();
+                await producer.ProduceAsync("local_printing", new Message<string, string> { Key = "no_such_job", Value = "{}" });
+                await producer.ProduceAsync("local_printing", new Message<string, string> { Key = "fiscal_printer_setup", Value = "{\"printer_name\":\"KAFKA-1\",\"printer_model\":\"hka_80\",\"type\":\"firmware_set_values\",\"firmware_version\":\"V01\"}" });
             }
 
             ConsumerConfig config = new ConsumerConfig { BootstrapServers = servers, GroupId = Guid.NewGuid().ToString(), AutoOffsetReset = AutoOffsetReset.Earliest };
