@@ -1,7 +1,7 @@
 # Builds the program and its stand-ins (stubs/), runs the tests, starts the program.
 PNP = stubs/pnpdriver/libpnpdll.so stubs/pnpdriver/libpnpdll64.so
 STUBS = $(PNP) stubs/kafka-mock/kafka-mock
-EXE = bin/Debug/net48/linux-x64/LocalPrinting.exe
+EXE = $(shell dotnet msbuild LocalPrinting.csproj -getProperty:TargetPath)
 SETTINGS ?= LocalPrinting.json
 export LD_LIBRARY_PATH := $(CURDIR)/stubs/pnpdriver
 
