@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 namespace Patagames.Pdf.Net
 {
-    public class PdfDocument
+    public class PdfDocument : IDisposable
     {
         // Pages are rendered at three times their size in points, 216 dots an inch.
         private const double SCALE = 3;
@@ -22,6 +22,11 @@ namespace Patagames.Pdf.Net
         public static PdfDocument Load(string path)
         {
             return new PdfDocument { Reader = DocLib.Instance.GetDocReader(path, new PageDimensions(SCALE)) };
+        }
+
+        public void Dispose()
+        {
+            Reader.Dispose();
         }
     }
 }

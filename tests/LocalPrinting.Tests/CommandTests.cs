@@ -51,6 +51,13 @@ namespace LocalPrinting.Tests
             Assert.Equal("q+0000000000000450", journal[journal.IndexOf("3") + 1]);
         }
 
+        [Fact]
+        public void PaddingGoesOnTheAskedSide()
+        {
+            Assert.Equal("00012", Utils.PrinterUtils.AddPadding("12", 5, "0", true));
+            Assert.Equal("12000", Utils.PrinterUtils.AddPadding("12", 5, "0", false));
+        }
+
         [Theory]
         [InlineData("hka_80")]
         [InlineData("pp9_plus")]

@@ -67,7 +67,7 @@ namespace LocalPrinting.Tests
             string serial = "SET-" + model;
             List<string> v01 = Service.Journal(TFHKA, () => Service.Setup(model, serial, "V01"));
             Assert.Equal(42 + 24 + 1, v01.Count);
-            Assert.Equal(new[] { "PJ0000", "PJ2130", "PJ6319", "PE01EFECTIVO", "PE24TICKET 6", "D" }, new[] { v01[0], v01[14], v01[41], v01[42], v01[65], v01[66] });
+            Assert.Equal(new[] { "PJ0000", "PJ2130", "PJ3200", "PJ6319", "PE01EFECTIVO", "PE24TICKET 6", "D" }, new[] { v01[0], v01[14], v01[23], v01[41], v01[42], v01[65], v01[66] });
             Assert.Equal("V01", Service.Query("SELECT firmware_version FROM Printer WHERE serial_no = $uuid", serial).Single()[0]);
 
             List<string> v02 = Service.Journal(TFHKA, () => Service.Setup(model, serial, "V02"));
@@ -82,6 +82,14 @@ namespace LocalPrinting.Tests
                 Assert.Equal(new[] { setup.Value }, journal);
                 Assert.Equal("local_printing-response", (string)reply["topic_name"]);
             }
+        }
+
+        [Fact]
+        public void APaymentValueIsLookedUpInThePaymentTableGiven()
+        {
+            Dictionary<string, string> payments = new Dictionary<string, string> { ["01"] = "PE01EFECTIVO" };
+            Assert.Equal("PE01EFECTIVO", new Printers.HKA_80.FirmwareVersion01().getPaymentValue("01", payments));
+            Assert.Equal("PE01EFECTIVO", new Printers.HKA_80.FirmwareVersion02().getPaymentValue("01", payments));
         }
 
         [Theory]

@@ -27,6 +27,9 @@ namespace LocalPrinting.Tests
             Assert.Equal(new[] { fields[9], fields[10], fields[11], "0" }, new[] { "last_invoice_no", "last_credit_memo_no", "last_closing_no", "printer_status" }.Select(key => (string)status[key]));
             Assert.StartsWith("Impresora lista", (string)status["printer_status_message"]);
             Assert.Equal(new[] { "PFabrepuerto(3) OK", "PFestatus(N) OK" }, journal.Skip(journal.Count - 4).Take(2));
+
+            // The PF 220A is driven by the same PnP driver.
+            Assert.Equal((string)status["last_closing_no"], (string)Service.Post("fiscal_printer_setup", new { printer_name = "PF-1", printer_model = "pnp_220a", port_name = "COM3", type = "get_status" })["last_closing_no"]);
         }
 
         [Fact]

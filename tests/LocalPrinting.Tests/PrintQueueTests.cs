@@ -34,6 +34,7 @@ namespace LocalPrinting.Tests
 
             JObject reply = Service.Post("print_queue_document", new { name = "two pages.pdf", document = Convert.ToBase64String(File.ReadAllBytes(sent)) });
             Assert.Equal(Path.Combine(Path.GetTempPath(), "two pages.pdf"), (string)reply["document_name"]);
+            Assert.False(File.Exists((string)reply["document_name"]));
 
             string printed = null;
             for (int i = 0; i < 60 && printed == null; i++)
@@ -49,6 +50,16 @@ namespace LocalPrinting.Tests
             Run("pdftoppm", "-r 150 -gray -png \"" + printed + "\" " + image);
             Assert.Contains("Hello page one", Run("tesseract", image + "-1.png -"));
             Assert.Contains("Second page here", Run("tesseract", image + "-2.png -"));
+        }
+
+        [Fact]
+        public void ThePrinterNamedInTheJobPrintsIt()
+        {
+            Func<int> jobs = () => Run("lpstat", "-W all -o PDF2").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            int before = jobs();
+            string document = Convert.ToBase64String(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "two-pages.pdf")));
+            Assert.Null(Service.Post("print_queue_document", new { name = "named.pdf", port_name = "PDF2", document })["error"]);
+            Assert.Equal(before + 1, jobs());
         }
 
         [Fact]

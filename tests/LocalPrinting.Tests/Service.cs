@@ -36,6 +36,7 @@ namespace LocalPrinting.Tests
 
         /// <summary>
         /// Starts DefaultService.Main on a background thread with the shipped settings, changed by the given values.
+        /// A start that ends in an error only ends its thread.
         /// </summary>
         public static void Start(JObject changes)
         {
@@ -43,7 +44,7 @@ namespace LocalPrinting.Tests
             settings.Merge(changes);
             string file = Path.Combine(Folder, Guid.NewGuid() + ".json");
             File.WriteAllText(file, settings.ToString());
-            new Thread(() => DefaultService.Main(new[] { file })) { IsBackground = true }.Start();
+            new Thread(() => { try { DefaultService.Main(new[] { file }); } catch (Exception) { } }) { IsBackground = true }.Start();
         }
 
         public static JObject Post(string key, object body)

@@ -316,8 +316,8 @@ namespace FiscalPrint.DataBases
         }
 
         /// <summary>
-        /// A positive printer id means update, otherwise insert. After an insert the result is the
-        /// new printer_id.
+        /// A positive printer id means update, otherwise insert. The result is that printer id, or
+        /// after an insert the new printer_id.
         /// </summary>
         public int SavePrinter(Printer printer)
         {
@@ -342,7 +342,7 @@ namespace FiscalPrint.DataBases
 
                 if (cmd.ExecuteNonQuery() > 0)
                 {
-                    result = GetLastId(connection);
+                    result = printer.GetPrinterId() > 0 ? (int)printer.GetPrinterId() : GetLastId(connection);
                 }
                 connection.Close();
             }

@@ -68,12 +68,11 @@ namespace FiscalPrint.Printers
         public const string REPORT_REPRINT_DOCUMENT_BY_TAXID = "report_reprint_document_by_taxid";
 
         /// <summary>
-        /// These names and their string values do not line up one-to-one, so callers should pick by
-        /// name and never infer one from the other.
+        /// Each historic report type's value ends in the name of its type.
         /// </summary>
         public const string HISTORIC_TYPE_DETAILED = "historic_document_type_detailed";
-        public const string HISTORIC_TYPE_SUMMARIZED = "historic_document_type_monthly";
-        public const string HISTORIC_TYPE_MONTHLY = "historic_document_type_summarized";
+        public const string HISTORIC_TYPE_SUMMARIZED = "historic_document_type_summarized";
+        public const string HISTORIC_TYPE_MONTHLY = "historic_document_type_monthly";
 
         // Setup commands
         public const string SETUP_CUT_PAPER = "cut_paper";

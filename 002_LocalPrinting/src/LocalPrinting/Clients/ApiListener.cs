@@ -184,12 +184,16 @@ namespace LocalPrinting.Clients
                     }
 
                     // Load the PDF file and create a new PrintDocument to print it
-                    PrintDocument document3 = (PrintDocument)new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(Patagames.Pdf.Net.PdfDocument.Load(filePath));
+                    using (Patagames.Pdf.Net.PdfDocument pdfDocument = Patagames.Pdf.Net.PdfDocument.Load(filePath))
+                    using (PrintDocument document3 = (PrintDocument)new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(pdfDocument))
+                    {
+                        PrintController printController = new StandardPrintController();
+                        document3.PrintController = printController;
+                        if (!string.IsNullOrEmpty(printer_name)) document3.PrinterSettings.PrinterName = printer_name;
 
-                    PrintController printController = new StandardPrintController();
-                    document3.PrintController = printController;
-
-                    document3.Print();
+                        document3.Print();
+                    }
+                    File.Delete(filePath);
 
                     BaseSender sender = new BaseSender();
                     sender.SetDocumentName(filePath);
@@ -224,6 +228,7 @@ namespace LocalPrinting.Clients
                 {
                     LoggerManager.GetInstance().Error(e1.Message);
                 }
+                printer = null;
 
                 ErrorSender error = new ErrorSender();
                 error.SetError(exc.Message);

@@ -90,12 +90,12 @@ namespace LocalPrinting.Clients
                 LoggerManager.GetInstance().Information("User agent: " + request.UserAgent);
 
                 MemoryStream ms = new MemoryStream();
-                request.InputStream.CopyTo(ms);
 
                 Byte[] buffer = null;
 
                 try
                 {
+                    request.InputStream.CopyTo(ms);
                     IReceiverWrapper input = apiListener.GetWrapper(request.RawUrl.Replace("/", ""), ms.ToArray());
 
                     String responseString = JsonConvert.SerializeObject(apiListener.ProcessDocument(input).GetValues());
@@ -109,9 +109,16 @@ namespace LocalPrinting.Clients
                     buffer = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(errorSender.GetValues()));
                 }
 
-                response.ContentLength64 = buffer.Length;
-                output.Write(buffer, 0, buffer.Length);
-                output.Close();
+                try
+                {
+                    response.ContentLength64 = buffer.Length;
+                    output.Write(buffer, 0, buffer.Length);
+                    output.Close();
+                }
+                catch (Exception e)
+                {
+                    LoggerManager.GetInstance().Error(e.Message);
+                }
             }
         }
     }

@@ -174,12 +174,16 @@ namespace LocalPrinting.Clients
                     }
 
                     // Load the PDF file and create a new PrintDocument to print it
-                    PrintDocument document3 = (PrintDocument)new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(Patagames.Pdf.Net.PdfDocument.Load(tempPath + document_name));
+                    using (Patagames.Pdf.Net.PdfDocument pdfDocument = Patagames.Pdf.Net.PdfDocument.Load(tempPath + document_name))
+                    using (PrintDocument document3 = (PrintDocument)new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(pdfDocument))
+                    {
+                        PrintController printController = new StandardPrintController();
+                        document3.PrintController = printController;
+                        if (!string.IsNullOrEmpty(printer_name)) document3.PrinterSettings.PrinterName = printer_name;
 
-                    PrintController printController = new StandardPrintController();
-                    document3.PrintController = printController;
-
-                    document3.Print();
+                        document3.Print();
+                    }
+                    File.Delete(tempPath + document_name);
                 }
                 else LoggerManager.GetInstance().Error("Unsupported type");
                 
@@ -202,6 +206,7 @@ namespace LocalPrinting.Clients
                 {
                     LoggerManager.GetInstance().Error(e1.Message);
                 }
+                printer = null;
             }
             finally
             {

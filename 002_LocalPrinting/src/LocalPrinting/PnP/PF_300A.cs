@@ -7,6 +7,7 @@ using LocalPrinting.Utils;
 using LocalPrinting.Wrappers;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LocalPrinting.PnP
 {
@@ -259,11 +260,12 @@ namespace LocalPrinting.PnP
               footers.Add("TERMINAL: " + PrinterUtils.GetOnlyValueAndName(terminalName));
             }
 
-            // The first chunk is added as it is. Each later chunk gets a "- " prefix and is cut to
-            // 40, so a chunk longer than 38 characters loses its end.
+            // The first chunk, of 40 characters, is added as it is. Each later chunk, of 38, gets a
+            // "- " prefix and so still fits in 40.
             if (!String.IsNullOrEmpty(documentNote))
             {
-                IEnumerable<String> texts = GeneralUtils.SplitText(PrinterUtils.GetOnlyValueAndName(documentNote), 40);
+                String noteText = PrinterUtils.GetOnlyValueAndName(documentNote);
+                IEnumerable<String> texts = GeneralUtils.SplitText(noteText, 40).Take(1).Concat(GeneralUtils.SplitText(noteText.Length >= 40 ? noteText.Substring(40) : null, 38));
                 Boolean start = false;
                 foreach (String text in texts)
                 {
@@ -295,8 +297,8 @@ namespace LocalPrinting.PnP
                     String totalOtherCurencyFormatted = String.Format("{0:0.00}", totalOtherCurrency).Replace(".", "").Replace(",", "");
 
                     LoggerManager.GetInstance().Information("E|B|" + totalOtherCurencyFormatted);
-                    // SendCommand only logs its result code, so neither command on this path goes
-                    // through ValidateError.
+                    // SendCommand checks each result with ValidateError, so a refused command stops
+                    // the document.
                     SendCommand("E|B|" + totalOtherCurencyFormatted);
 
                     SendFooterText(footers);
@@ -400,6 +402,7 @@ namespace LocalPrinting.PnP
             String resultCode = PnPDriverLoader.GetInstance().SendCommand(command);
             String resultMessage = PnPUtils.ConvertErrorCode(resultCode);
             LoggerManager.GetInstance().Information("Running Command [" + command + "]: " + resultCode + " " + resultMessage);
+            PnPUtils.ValidateError(resultCode, "Running Command [" + command + "]: " + resultCode + " " + resultMessage);
         }
 
         public StatusSender Setup(SetupReceiver setup)

@@ -15,9 +15,9 @@ namespace LocalPrinting.PnP
 
         public PnPDriverLoader()
         {
-            // The driver build is chosen from the operating system's bitness, not the process's.
-            // It is read once here, so every call on this instance uses the same driver.
-            _is32Bits = !System.Environment.Is64BitOperatingSystem;
+            // The driver build is chosen from the process's bitness, as only that build loads into
+            // it. It is read once here, so every call on this instance uses the same driver.
+            _is32Bits = !System.Environment.Is64BitProcess;
         }
 
         /// <summary>

@@ -51,6 +51,7 @@ namespace LocalPrinting.Printers
                     LoggerManager.GetInstance().Information("Printer: The Factory PP9 Plus");
                     iPrinter = new LocalPrinting.Printers.PP9_Plus.PP9_Plus();
                     break;
+                case PRINTER_PF_220A:
                 case PRINTER_PF_300A:
                     LoggerManager.GetInstance().Information("Printer: EPSON PF 300A");
                     iPrinter = new LocalPrinting.PnP.PF_300A();

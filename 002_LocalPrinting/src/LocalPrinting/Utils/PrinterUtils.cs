@@ -26,11 +26,11 @@ namespace LocalPrinting.Utils
         {
             if (text == null || padd == null)
                 return text;
-            String leftOrReight = "%1$";
+            String leftOrReight = "{0,";
             if (!left)
-                leftOrReight = "%1$-";
+                leftOrReight = "{0,-";
 
-            String padded = String.Format(leftOrReight + length + "s", text);
+            String padded = String.Format(leftOrReight + length + "}", text);
             return padded.Replace(" ", padd);
         }
 

@@ -41,7 +41,7 @@ namespace LocalPrinting.Printers.HKA_80
                 {"FLAG29","PJ2900"},
                 {"FLAG30","PJ3000"},
                 {"FLAG31","PJ3100"},
-                {"FLAG32","PJ3300"},
+                {"FLAG32","PJ3200"},
                 {"FLAG34","PJ3400"},
                 {"FLAG35","PJ3500"},
                 {"FLAG37","PJ3700"},
@@ -130,7 +130,7 @@ namespace LocalPrinting.Printers.HKA_80
         public string getPaymentValue(string PaymentCode, Dictionary<string, string> PaymentList)
         {
             string payload;
-            if (!flagList.TryGetValue(PaymentCode, out payload))
+            if (!PaymentList.TryGetValue(PaymentCode, out payload))
             {
                 throw new Exception("Error, flag not found");
             }
@@ -207,7 +207,7 @@ namespace LocalPrinting.Printers.HKA_80
         public string getPaymentValue(string PaymentCode, Dictionary<string, string> PaymentList)
         {
             string payload;
-            if (!flagList.TryGetValue(PaymentCode, out payload))
+            if (!PaymentList.TryGetValue(PaymentCode, out payload))
             {
                 throw new Exception("Error, flag not found");
             }

@@ -43,11 +43,11 @@ namespace LocalPrinting.Printers.HKA_80
             // with InvalidCastException.
             _localconfigValues = (LocalPrintingConfigValues)(object)configValues;
 
-            // printBarcode is only ever set to true here, so once a config enables it, a later
-            // config with send_barcode false does not turn it off.
+            // printBarcode follows each config, so a later config with send_barcode false turns it
+            // off.
+            printBarcode = _configValues.invoice.send_barcode;
             if (_configValues.invoice.send_barcode)
             {
-                printBarcode = _configValues.invoice.send_barcode;
                 LoggerManager.GetInstance().Information("Print Barcode on fiscal Invoice is Enabled");
             } else
             {
@@ -398,12 +398,9 @@ namespace LocalPrinting.Printers.HKA_80
 
         public void ClosePort()
         {
-            // The port is closed only when CheckFPrinter reports the printer; otherwise the call
-            // does nothing.
-            if (_printer.CheckFPrinter()) {
-                _printer.CloseFpCtrl();
-                LoggerManager.GetInstance().Information("Port Closed");
-            }
+            // The port is closed whether or not the printer still answers.
+            _printer.CloseFpCtrl();
+            LoggerManager.GetInstance().Information("Port Closed");
         }
 
         /// <summary>
@@ -699,9 +696,10 @@ namespace LocalPrinting.Printers.HKA_80
 
             if (!string.IsNullOrEmpty(comment))
             {
-                // A long note is split into 40-character pieces. Every piece after the first gets
-                // a "- " prefix and is cut back to 40, which drops its last two characters.
-                var commentList = GeneralUtils.SplitText(comment.GetOnlyValueAndName(), 40);
+                // A long note is split into a first piece of 40 characters and later pieces of 38,
+                // each of which gets a "- " prefix and so still fits in 40.
+                var commentText = comment.GetOnlyValueAndName();
+                var commentList = GeneralUtils.SplitText(commentText, 40).Take(1).Concat(GeneralUtils.SplitText(commentText.Length >= 40 ? commentText.Substring(40) : null, 38));
                 var hasSeparator = false;
                 foreach (var commentCut in commentList)
                 {

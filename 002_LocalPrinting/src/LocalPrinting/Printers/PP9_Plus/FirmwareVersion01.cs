@@ -43,7 +43,7 @@ namespace LocalPrinting.Printers.PP9_Plus
                 {"FLAG29","PJ2900"},
                 {"FLAG30","PJ3000"},
                 {"FLAG31","PJ3100"},
-                {"FLAG32","PJ3300"},
+                {"FLAG32","PJ3200"},
                 {"FLAG34","PJ3400"},
                 {"FLAG35","PJ3500"},
                 {"FLAG37","PJ3700"},

@@ -36,11 +36,10 @@ namespace LocalPrinting.Printers.PP9_Plus
             // InvalidCastException at run time unless the instance really is
             // LocalPrintingConfigValues.
             _localconfigValues = (LocalPrintingConfigValues)(object)configValues;
+            // printBarcode follows each call, so a later call with send_barcode off turns it off.
+            printBarcode = _configValues.invoice.send_barcode;
             if(_configValues.invoice.send_barcode)
             {
-                // printBarcode is only ever set to true here. A later call with send_barcode off
-                // leaves it on.
-                printBarcode = _configValues.invoice.send_barcode;
                 LoggerManager.GetInstance().Information("Print Barcode on fiscal Invoice is Enabled");
             }
             else
@@ -453,16 +452,12 @@ namespace LocalPrinting.Printers.PP9_Plus
         }
 
         /// <summary>
-        /// The port is closed only when CheckFPrinter reports the printer present; otherwise the
-        /// handle is left as is.
+        /// The port is closed whether or not the printer still answers.
         /// </summary>
         public void ClosePort()
         {
-            if (_printer.CheckFPrinter())
-            {
-                _printer.CloseFpCtrl();
-                LoggerManager.GetInstance().Information("Port Closed");
-            }
+            _printer.CloseFpCtrl();
+            LoggerManager.GetInstance().Information("Port Closed");
         }
 
         /// <summary>
@@ -748,9 +743,10 @@ namespace LocalPrinting.Printers.PP9_Plus
 
             if (!String.IsNullOrEmpty(observation))
             {
-                // The note is split into 40-character pieces. The first piece is kept as is; later
-                // pieces get "- " and are cut back to 40, so each loses its last two characters.
-                IEnumerable<String> observationList = GeneralUtils.SplitText(PrinterUtils.GetOnlyValueAndName(observation), 40);
+                // The note is split into a first piece of 40 characters, kept as is, and later
+                // pieces of 38, which get "- " and so still fit in 40.
+                String observationText = PrinterUtils.GetOnlyValueAndName(observation);
+                IEnumerable<String> observationList = GeneralUtils.SplitText(observationText, 40).Take(1).Concat(GeneralUtils.SplitText(observationText.Length >= 40 ? observationText.Substring(40) : null, 38));
                 Boolean first = false;
                 foreach (String value in observationList)
                 {
