@@ -31,7 +31,7 @@ namespace LocalPrinting.Tests
             Environment.SetEnvironmentVariable("PNP_JOURNAL", Path.Combine(Folder, "pnp.txt"));
             Url = "http://127.0.0.1:" + FreePort() + "/";
             Start(new JObject { ["start_mode"] = "http", ["server_host"] = Url });
-            for (int i = 0; i < 100 && !Answers(); i++) Thread.Sleep(100);
+            for (int i = 0; i < 100 && !Answers(Url); i++) Thread.Sleep(100);
         }
 
         /// <summary>
@@ -110,11 +110,14 @@ namespace LocalPrinting.Tests
             return File.Exists(file) ? File.ReadAllLines(file).ToList() : new List<string>();
         }
 
-        private static bool Answers()
+        /// <summary>
+        /// True once a program started in http mode on this address answers.
+        /// </summary>
+        public static bool Answers(string url)
         {
             try
             {
-                Post("ping", "{}");
+                using (WebClient client = new WebClient()) client.UploadString(url + "ping", "{}");
                 return true;
             }
             catch (WebException)

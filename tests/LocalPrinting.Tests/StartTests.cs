@@ -28,16 +28,9 @@ namespace LocalPrinting.Tests
         public void InHttpModeAClientThatDropsItsRequestLeavesTheServiceRunning()
         {
             int port = Service.FreePort();
-            string url = "http://127.0.0.1:" + port + "/no_such_job";
-            Service.Start(new JObject { ["start_mode"] = "http", ["server_host"] = "http://127.0.0.1:" + port + "/" });
-            Func<string> post = () =>
-            {
-                using (WebClient client = new WebClient()) return client.UploadString(url, "{}");
-            };
-            for (int i = 0; i < 100; i++)
-            {
-                try { post(); break; } catch (WebException) { Thread.Sleep(100); }
-            }
+            string url = "http://127.0.0.1:" + port + "/";
+            Service.Start(new JObject { ["start_mode"] = "http", ["server_host"] = url });
+            for (int i = 0; i < 100 && !Service.Answers(url); i++) Thread.Sleep(100);
 
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
@@ -47,7 +40,10 @@ namespace LocalPrinting.Tests
                 client.LingerState = new LingerOption(true, 0);
             }
             Thread.Sleep(500);
-            Assert.Contains("Unsupported type", post());
+            using (WebClient web = new WebClient())
+            {
+                Assert.Contains("Unsupported type", web.UploadString(url + "no_such_job", "{}"));
+            }
         }
     }
 }
