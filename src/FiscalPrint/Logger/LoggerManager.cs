@@ -49,7 +49,7 @@ namespace FiscalPrint.Logger
             Log.Information(message);
             if (serviceLog != null)
             {
-                serviceLog.WriteEntry((String)message);
+                serviceLog.WriteEntry(message);
             }
         }
 
@@ -58,7 +58,7 @@ namespace FiscalPrint.Logger
             Log.Warning(message);
             if (serviceLog != null)
             {
-                serviceLog.WriteEntry((String)message, EventLogEntryType.Warning);
+                serviceLog.WriteEntry(message, EventLogEntryType.Warning);
             }
         }
 
@@ -67,7 +67,7 @@ namespace FiscalPrint.Logger
             Log.Error(message);
             if (serviceLog != null)
             {
-                serviceLog.WriteEntry((String)message, EventLogEntryType.Error);
+                serviceLog.WriteEntry(message, EventLogEntryType.Error);
             }
         }
 
@@ -77,7 +77,7 @@ namespace FiscalPrint.Logger
             if (serviceLog != null)
             {
                 // The event log has no fatal level, so fatal entries are written as errors.
-                serviceLog.WriteEntry((String)message, EventLogEntryType.Error);
+                serviceLog.WriteEntry(message, EventLogEntryType.Error);
             }
         }
     }

@@ -141,7 +141,7 @@ namespace LocalPrinting.Clients
 
                     printer.OpenPort(_printerManager.GetValidPortName(setup.GetPortName()));
 
-                    StatusSender sender = printer.Setup(((SetupReceiver)document));
+                    StatusSender sender = printer.Setup(setup);
 
                     LoggerManager.GetInstance().Information("Setup Type[" + setup.type +
                         "], Printer Name[" + setup.GetPrinterName() +
@@ -185,7 +185,7 @@ namespace LocalPrinting.Clients
 
                     // Load the PDF file and create a new PrintDocument to print it
                     using (Patagames.Pdf.Net.PdfDocument pdfDocument = Patagames.Pdf.Net.PdfDocument.Load(filePath))
-                    using (PrintDocument document3 = (PrintDocument)new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(pdfDocument))
+                    using (PrintDocument document3 = new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(pdfDocument))
                     {
                         PrintController printController = new StandardPrintController();
                         document3.PrintController = printController;

@@ -62,7 +62,7 @@ namespace LocalPrinting.PnP
 
             LoggerManager.GetInstance().Information("Printer: " + document.GetPrinterName());
             LoggerManager.GetInstance().Information(document.invoice.document_type.ToString());
-            LoggerManager.GetInstance().Information("Printing : [ " + document.invoice.document_type.ToString() + " ]");
+            LoggerManager.GetInstance().Information("Printing : [ " + document.invoice.document_type + " ]");
 
             sendHeader(document);
             sendLineContent(document);
@@ -85,7 +85,7 @@ namespace LocalPrinting.PnP
 
             LoggerManager.GetInstance().Information(lastStatus + "");
 
-            sender.SetDocumentNo(lastStatus[9].ToString());
+            sender.SetDocumentNo(lastStatus[9]);
             sender.SetClosingNo(lastStatus[11]);
 
             sender.AddValue("printer_status", lastStatus[3]);
@@ -126,7 +126,7 @@ namespace LocalPrinting.PnP
             {
                 case "invoice":
                     LoggerManager.GetInstance().Information("OpenFiscalDocument: TaxID[" + rif + "], Name[" + name + "]");
-                    PnPUtils.ValidateError(PnPDriverLoader.GetInstance().OpenFiscalDocument(name, rif).ToString(), "OpenFiscalDocument TaxID[" + rif + "], Name[" + name + "]");
+                    PnPUtils.ValidateError(PnPDriverLoader.GetInstance().OpenFiscalDocument(name, rif), "OpenFiscalDocument TaxID[" + rif + "], Name[" + name + "]");
                     break;
                 case "credit_memo":
                     // Date and time come from the local clock at the moment of printing, formatted
@@ -141,7 +141,7 @@ namespace LocalPrinting.PnP
 
                     LoggerManager.GetInstance().Information("OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + dateDate + "], Reversal Document Time[" + dateTime + "]");
 
-                    PnPUtils.ValidateError(PnPDriverLoader.GetInstance().OpenReturn(name, rif, invoiceReference, printerName, dateDate, dateTime).ToString(), "OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + dateDate + "], Reversal Document Time[" + dateTime + "]");
+                    PnPUtils.ValidateError(PnPDriverLoader.GetInstance().OpenReturn(name, rif, invoiceReference, printerName, dateDate, dateTime), "OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + dateDate + "], Reversal Document Time[" + dateTime + "]");
                     break;
                 case "debit_memo":
                     LoggerManager.GetInstance().Information("Unsupported Debit Memo");
@@ -194,7 +194,7 @@ namespace LocalPrinting.PnP
                 String price = String.Format("{0:0.00}", line.product_price).Replace(",", ".");
 
                 LoggerManager.GetInstance().Information("SendFiscalDocumentLine([ " + productAndDescription + " | " + quantity + " | " + price + " | " + iva_rate + " ])");
-                PnPUtils.ValidateError(PnPDriverLoader.GetInstance().SendFiscalDocumentLine(productAndDescription, quantity, price, iva_rate).ToString(), "SendFiscalDocumentLine(" + productAndDescription + ", " + quantity + ", " + iva_rate + ", " + price + ")");
+                PnPUtils.ValidateError(PnPDriverLoader.GetInstance().SendFiscalDocumentLine(productAndDescription, quantity, price, iva_rate), "SendFiscalDocumentLine(" + productAndDescription + ", " + quantity + ", " + iva_rate + ", " + price + ")");
             }
         }
 
@@ -312,14 +312,14 @@ namespace LocalPrinting.PnP
                     LoggerManager.GetInstance().Information("Partial Closing");
                     String partialClosingResult = PnPDriverLoader.GetInstance().CloseParcialFiscalDocument();
                     LoggerManager.GetInstance().Information("Partial Closing " + PnPUtils.ConvertErrorCode(partialClosingResult));
-                    PnPUtils.ValidateError(partialClosingResult.ToString(), "Partial Closing");
+                    PnPUtils.ValidateError(partialClosingResult, "Partial Closing");
 
                     SendFooterText(footers);
 
                     LoggerManager.GetInstance().Information("Close");
                     String resultClosing = PnPDriverLoader.GetInstance().PrintInvoiceTotal();
                     LoggerManager.GetInstance().Information("Close " + PnPUtils.ConvertErrorCode(resultClosing));
-                    PnPUtils.ValidateError(resultClosing.ToString(), "Partial Closing");
+                    PnPUtils.ValidateError(resultClosing, "Partial Closing");
                 }
             }
             else
@@ -327,14 +327,14 @@ namespace LocalPrinting.PnP
                 LoggerManager.GetInstance().Information("Partial Closing");
                 String partialClosingResult = PnPDriverLoader.GetInstance().CloseParcialFiscalDocument();
                 LoggerManager.GetInstance().Information("Partial Closing " + PnPUtils.ConvertErrorCode(partialClosingResult));
-                PnPUtils.ValidateError(partialClosingResult.ToString(), "Partial Closing");
+                PnPUtils.ValidateError(partialClosingResult, "Partial Closing");
 
                 SendFooterText(footers);
 
                 LoggerManager.GetInstance().Information("Close");
                 String resultClosing = PnPDriverLoader.GetInstance().PrintInvoiceTotal();
                 LoggerManager.GetInstance().Information("Close " + PnPUtils.ConvertErrorCode(resultClosing));
-                PnPUtils.ValidateError(resultClosing.ToString(), "Partial Closing");
+                PnPUtils.ValidateError(resultClosing, "Partial Closing");
             }
 
         }

@@ -123,7 +123,7 @@ namespace LocalPrinting.PnP
             {
                 return "Transmisión/recepción fue correcta";
             }
-            return error.ToString();
+            return error;
         }
 
         /// <summary>

@@ -38,10 +38,9 @@ namespace LocalPrinting.Printers.HKA_80
         public void SetConfigValues(FiscalPrinterConfigValues configValues)
         {
             _configValues = configValues;
-            // The same config object is also kept typed as LocalPrintingConfigValues; the double
-            // cast through object compiles for any type, so a wrong runtime type only fails here
-            // with InvalidCastException.
-            _localconfigValues = (LocalPrintingConfigValues)(object)configValues;
+            // The same config object is also kept typed as LocalPrintingConfigValues; a wrong
+            // runtime type fails here with InvalidCastException.
+            _localconfigValues = (LocalPrintingConfigValues)configValues;
 
             // printBarcode follows each config, so a later config with send_barcode false turns it
             // off.

@@ -32,10 +32,9 @@ namespace LocalPrinting.Printers.PP9_Plus
         public void SetConfigValues(FiscalPrinterConfigValues configValues)
         {
             _configValues = configValues;
-            // The cast goes through object, so it compiles for any type but throws
-            // InvalidCastException at run time unless the instance really is
+            // The cast throws InvalidCastException at run time unless the instance really is
             // LocalPrintingConfigValues.
-            _localconfigValues = (LocalPrintingConfigValues)(object)configValues;
+            _localconfigValues = (LocalPrintingConfigValues)configValues;
             // printBarcode follows each call, so a later call with send_barcode off turns it off.
             printBarcode = _configValues.invoice.send_barcode;
             if(_configValues.invoice.send_barcode)
