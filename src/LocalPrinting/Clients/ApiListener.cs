@@ -174,8 +174,6 @@ namespace LocalPrinting.Clients
                     String tempPath = System.IO.Path.GetTempPath();
                     String filePath = ResolveFileInFolder(tempPath, document_name);
 
-                    MemoryStream document_buffer = new MemoryStream(Convert.FromBase64String(b64_document_value));
-
                     using (var fileStream = File.Create(filePath))
                     {
                         byte[] bytes = Convert.FromBase64String(b64_document_value);

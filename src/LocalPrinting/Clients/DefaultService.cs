@@ -74,7 +74,6 @@ namespace LocalPrinting.Clients
                 HttpListenerContext context = listener.GetContext();
                 HttpListenerRequest request = context.Request;
 
-                String agent = request.Headers.Get("User-Agent");
                 HttpListenerResponse response = context.Response;
                 response.Headers.Set("Content-Type", "application/json");
                 Stream output = response.OutputStream;

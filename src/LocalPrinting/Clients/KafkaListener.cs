@@ -164,8 +164,6 @@ namespace LocalPrinting.Clients
 
                     String tempPath = System.IO.Path.GetTempPath();
 
-                    MemoryStream document_buffer = new MemoryStream(Convert.FromBase64String(b64_document_value));
-
                     using (var fileStream = File.Create(tempPath + document_name))
                     {
                         byte[] bytes = Convert.FromBase64String(b64_document_value);

@@ -131,17 +131,15 @@ namespace LocalPrinting.PnP
                 case "credit_memo":
                     // Date and time come from the local clock at the moment of printing, formatted
                     // as ddMMyyyy and HHmm.
-                    String emissionDate = "ddMMyyyy";
-                    String dateDate = DateTime.Now.ToString(emissionDate);
-                    String emissionTime = "HHmm";
-                    String dateTime = DateTime.Now.ToString(emissionTime);
+                    String emissionDate = DateTime.Now.ToString("ddMMyyyy");
+                    String emissionTime = DateTime.Now.ToString("HHmm");
                     // The reference and the printer name are each cut to 11 characters.
                     String invoiceReference = PrinterUtils.CutString(PrinterUtils.GetOnlyValueAndName(document.invoice.reversal_document_no), 11).ToUpper();
                     String printerName = PrinterUtils.CutString(PrinterUtils.GetOnlyValueAndName(document.printer_name), 11).ToUpper();
 
-                    LoggerManager.GetInstance().Information("OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + dateDate + "], Reversal Document Time[" + dateTime + "]");
+                    LoggerManager.GetInstance().Information("OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + emissionDate + "], Reversal Document Time[" + emissionTime + "]");
 
-                    PnPUtils.ValidateError(PnPDriverLoader.GetInstance().OpenReturn(name, rif, invoiceReference, printerName, dateDate, dateTime), "OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + dateDate + "], Reversal Document Time[" + dateTime + "]");
+                    PnPUtils.ValidateError(PnPDriverLoader.GetInstance().OpenReturn(name, rif, invoiceReference, printerName, emissionDate, emissionTime), "OpenReturn: TaxID[" + rif + "], Name[" + name + "], Reversal Document No[" + document.invoice.reversal_document_no + "], Printer Name[" + printerName + "], reversal Document Date[" + emissionDate + "], Reversal Document Time[" + emissionTime + "]");
                     break;
                 case "debit_memo":
                     LoggerManager.GetInstance().Information("Unsupported Debit Memo");
@@ -422,8 +420,7 @@ namespace LocalPrinting.PnP
                     
                     resultCommand = PnPDriverLoader.GetInstance().LoadStatus(PnPUtils.STATUS_REQUEST_N);
                     resultCode = PnPDriverLoader.GetInstance().GetLastResult();
-                    String ad = "] Setup: " + setup.type + " (" + PnPUtils.ConvertErrorCode(resultCode) + ")";
-                    LoggerManager.GetInstance().Information("Printer PNP status: [" + PnPUtils.ConvertErrorCode(resultCommand) + ad);
+                    LoggerManager.GetInstance().Information("Printer PNP status: [" + PnPUtils.ConvertErrorCode(resultCommand) + "] Setup: " + setup.type + " (" + PnPUtils.ConvertErrorCode(resultCode) + ")");
 
                     // Same layout as in GetInvoiceStatus, plus index 10 for the last credit memo
                     // number. The same IndexOutOfRangeException and FormatException cases apply.
@@ -469,7 +466,7 @@ namespace LocalPrinting.PnP
                     break;
                 case "firmware_information":
                     resultCommand = PnPDriverLoader.GetInstance().LoadStatus(PnPUtils.STATUS_REQUEST_V);
-                    String ver1 = PnPDriverLoader.GetInstance().GetLastResult();
+                    PnPDriverLoader.GetInstance().GetLastResult();
                     resultCommand = PnPDriverLoader.GetInstance().LoadStatus(PnPUtils.STATUS_REQUEST_V);
                     resultCode = PnPDriverLoader.GetInstance().GetLastResult();
                     LoggerManager.GetInstance().Information("Printer PNP Firmware Version:[ " + PnPUtils.ConvertErrorCode(resultCommand) + "] (" + resultCode + ")");

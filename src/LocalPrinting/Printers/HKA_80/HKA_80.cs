@@ -60,7 +60,6 @@ namespace LocalPrinting.Printers.HKA_80
             // 2024 to 7 March 2024 gives "Rz0" + "050324" + "0" + "070324".
             isFBTTEnabled = GeneralUtils.IsFBTTEnabled(report.GetPrinterName());
 
-            ReportSender reportSender = new ReportSender();
             DateTime zReportDateFrom = new DateTime();
             DateTime zReportDateTo = new DateTime();
             
@@ -335,8 +334,7 @@ namespace LocalPrinting.Printers.HKA_80
 
         private StatusSender GetSetupStatus(SetupReceiver document)
         {
-            StatusSender statusSender = new StatusSender();
-            return statusSender;
+            return new StatusSender();
         }
 
         public DocumentSender PrintDocument(DocumentReceiver document)
@@ -510,8 +508,7 @@ namespace LocalPrinting.Printers.HKA_80
                 // date is sent exactly as received, with no reformatting.
                 if (string.IsNullOrEmpty(reversal_document_date))
                 {
-                    string format = "ddMMyyyy";
-                    reversal_document_date = DateTime.Now.ToString(format);
+                    reversal_document_date = DateTime.Now.ToString("ddMMyyyy");
                     SendCommand("iD*" + reversal_document_date);
                 } else
                 {

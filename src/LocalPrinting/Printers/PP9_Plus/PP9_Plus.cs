@@ -59,7 +59,6 @@ namespace LocalPrinting.Printers.PP9_Plus
             // request, and the same instance can serve more than one request. Later payment code
             // choices read this field.
             isFBTTEnabled = GeneralUtils.IsFBTTEnabled(report.GetPrinterName());
-            ReportSender reportStatus = new ReportSender();
 
             DateTime min = new DateTime();
             DateTime max = new DateTime();
@@ -380,8 +379,7 @@ namespace LocalPrinting.Printers.PP9_Plus
 
         private StatusSender GetSetupStatus(SetupReceiver document)
         {
-            StatusSender status = new StatusSender();
-            return status;
+            return new StatusSender();
         }
 
         /// <summary>
@@ -566,8 +564,7 @@ namespace LocalPrinting.Printers.PP9_Plus
                 // is passed through, cut to 10 characters, in whatever format it has.
                 if (String.IsNullOrEmpty(documentDate))
                 {
-                    String format = "ddMMyyyy";
-                    documentDate = DateTime.Now.ToString(format);
+                    documentDate = DateTime.Now.ToString("ddMMyyyy");
                     SendCommand("iD*" + documentDate);
                 }
                 else
