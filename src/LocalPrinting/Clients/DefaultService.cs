@@ -57,14 +57,14 @@ namespace LocalPrinting.Clients
 
         private static void StartWithAPI(ConfigLoader<LocalPrintingConfigValues> configLoader)
         {
-            string serverIP = configLoader.GetConfigValues().server_host;
-            if (serverIP == null || serverIP.Length == 0)
+            string serverHost = configLoader.GetConfigValues().server_host;
+            if (serverHost == null || serverHost.Length == 0)
                 throw new Exception("Server Host (server_host) is mandatory");
 
             HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(serverIP);
+            listener.Prefixes.Add(serverHost);
             listener.Start();
-            LoggerManager.GetInstance().Information("Listening on " + serverIP);
+            LoggerManager.GetInstance().Information("Listening on " + serverHost);
 
             ApiListener apiListener = new ApiListener();
             apiListener.SetPrinterConfigValues(configLoader.GetConfigValues());

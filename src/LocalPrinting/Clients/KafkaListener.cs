@@ -51,10 +51,10 @@ namespace LocalPrinting.Clients
             }
             else if (key.Equals("print_queue_document"))
             {
-                PDFDocument setupItem = JsonConvert.DeserializeObject<PDFDocument>(buffer);
-                setupItem.SetDocumentKey(key);
-                LoggerManager.GetInstance().Information("Document: " + setupItem.GetDocumentName());
-                document = setupItem;
+                PDFDocument pdfItem = JsonConvert.DeserializeObject<PDFDocument>(buffer);
+                pdfItem.SetDocumentKey(key);
+                LoggerManager.GetInstance().Information("Document: " + pdfItem.GetDocumentName());
+                document = pdfItem;
             }
             else LoggerManager.GetInstance().Error("Unsupported type: " + key);
 
@@ -151,14 +151,14 @@ namespace LocalPrinting.Clients
                 }
                 else if (typeof(PDFDocument).IsInstanceOfType(document))
                 {
-                    PDFDocument setupItem = (PDFDocument)document;
+                    PDFDocument pdfItem = (PDFDocument)document;
 
-                    LoggerManager.GetInstance().Information("Document To Print = {" + setupItem.GetDocumentName() + "}");
-                    LoggerManager.GetInstance().Information("Printer Name = {" + setupItem.GetPortName() + "}");
+                    LoggerManager.GetInstance().Information("Document To Print = {" + pdfItem.GetDocumentName() + "}");
+                    LoggerManager.GetInstance().Information("Printer Name = {" + pdfItem.GetPortName() + "}");
 
-                    string b64_document_value = setupItem.GetDocument();
-                    string printer_name = setupItem.GetPortName();
-                    string document_name = PrinterUtils.GetOnlyValueAndName(setupItem.GetDocumentName());
+                    string b64_document_value = pdfItem.GetDocument();
+                    string printer_name = pdfItem.GetPortName();
+                    string document_name = PrinterUtils.GetOnlyValueAndName(pdfItem.GetDocumentName());
 
                     LoggerManager.GetInstance().Information(document_name);
 
@@ -173,13 +173,13 @@ namespace LocalPrinting.Clients
 
                     // Load the PDF file and create a new PrintDocument to print it
                     using (Patagames.Pdf.Net.PdfDocument pdfDocument = Patagames.Pdf.Net.PdfDocument.Load(tempPath + document_name))
-                    using (PrintDocument document3 = new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(pdfDocument))
+                    using (PrintDocument printDocument = new Patagames.Pdf.Net.Controls.WinForms.PdfPrintDocument(pdfDocument))
                     {
                         PrintController printController = new StandardPrintController();
-                        document3.PrintController = printController;
-                        if (!string.IsNullOrEmpty(printer_name)) document3.PrinterSettings.PrinterName = printer_name;
+                        printDocument.PrintController = printController;
+                        if (!string.IsNullOrEmpty(printer_name)) printDocument.PrinterSettings.PrinterName = printer_name;
 
-                        document3.Print();
+                        printDocument.Print();
                     }
                     File.Delete(tempPath + document_name);
                 }
