@@ -245,16 +245,16 @@ namespace FiscalPrint.DataBases
         /// </summary>
         private int GetLastId(SqliteConnection connection)
         {
-            long invoiceId = -1;
+            long lastId = -1;
 
             var cmd = connection.CreateCommand();
             cmd.CommandText = DocumentStatement.GET_LAST_ID;
             if (cmd.ExecuteScalar() != null)
             {
-                invoiceId = (Int64)cmd.ExecuteScalar();
+                lastId = (Int64)cmd.ExecuteScalar();
             }
 
-            return (int)invoiceId;
+            return (int)lastId;
         }
 
         /// <summary>

@@ -472,9 +472,9 @@ namespace LocalPrinting.PnP
                     LoggerManager.GetInstance().Information("Printer PNP Firmware Version:[ " + PnPUtils.ConvertErrorCode(resultCommand) + "] (" + resultCode + ")");
                     // This returns a result code. The serial itself is then read from
                     // GetLastResult.
-                    String serialPf = PnPDriverLoader.GetInstance().GetPrinterSerial();
-                    String serialPre = PnPDriverLoader.GetInstance().GetLastResult();
-                    LoggerManager.GetInstance().Information("Printer PNP Firmware Serial Impresora:[ " + PnPUtils.ConvertErrorCode(serialPf) + "] (" + serialPre + ")");
+                    String serialResult = PnPDriverLoader.GetInstance().GetPrinterSerial();
+                    String serialNo = PnPDriverLoader.GetInstance().GetLastResult();
+                    LoggerManager.GetInstance().Information("Printer PNP Firmware Serial Impresora:[ " + PnPUtils.ConvertErrorCode(serialResult) + "] (" + serialNo + ")");
                     break;
                 case "cut_paper":
                     break;

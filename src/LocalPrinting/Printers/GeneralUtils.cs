@@ -289,10 +289,10 @@ namespace LocalPrinting.Printers
             {
                 grandTotal += GetFBTTAmount(document);
             }
-            double paymentReference = Math.Round(grandTotal - totalPayment, 2);
+            double differenceAmount = Math.Round(grandTotal - totalPayment, 2);
 
-            LoggerManager.GetInstance().Information("Difference Amount: " + paymentReference);
-            return paymentReference;
+            LoggerManager.GetInstance().Information("Difference Amount: " + differenceAmount);
+            return differenceAmount;
         }
 
         public static double GetFBTTAmount(DocumentReceiver document)
