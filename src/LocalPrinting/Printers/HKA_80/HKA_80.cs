@@ -60,8 +60,8 @@ namespace LocalPrinting.Printers.HKA_80
             // 2024 to 7 March 2024 gives "Rz0" + "050324" + "0" + "070324".
             isFBTTEnabled = GeneralUtils.IsFBTTEnabled(report.GetPrinterName());
 
-            DateTime zReportDateFrom = new DateTime();
-            DateTime zReportDateTo = new DateTime();
+            DateTime reportDateFrom = new DateTime();
+            DateTime reportDateTo = new DateTime();
             
             switch (report.document_type)
             {
@@ -76,22 +76,22 @@ namespace LocalPrinting.Printers.HKA_80
                 case "z_report_date_range":
                     // DateTime.Parse uses the current culture and throws FormatException on an
                     // unparsable or null string, before any command is sent.
-                    zReportDateFrom = DateTime.Parse(report.z_report_date_from);
-                    zReportDateTo = DateTime.Parse(report.z_report_date_to);
+                    reportDateFrom = DateTime.Parse(report.z_report_date_from);
+                    reportDateTo = DateTime.Parse(report.z_report_date_to);
                     LoggerManager.GetInstance().Information("Print Z Report By Date Range");
-                    LoggerManager.GetInstance().Information("SendCommand(Rz0" + zReportDateFrom.ToString(DATE_FORMAT) +
-                                                            "0" + zReportDateTo.ToString(DATE_FORMAT) + ")");
-                    SendCommand("Rz0" + zReportDateFrom.ToString(DATE_FORMAT) + "0" +
-                                zReportDateTo.ToString(DATE_FORMAT));
+                    LoggerManager.GetInstance().Information("SendCommand(Rz0" + reportDateFrom.ToString(DATE_FORMAT) +
+                                                            "0" + reportDateTo.ToString(DATE_FORMAT) + ")");
+                    SendCommand("Rz0" + reportDateFrom.ToString(DATE_FORMAT) + "0" +
+                                reportDateTo.ToString(DATE_FORMAT));
                     break;
                 case "x_report_date_range":
-                    zReportDateFrom = DateTime.Parse(report.x_report_date_from);
-                    zReportDateTo = DateTime.Parse(report.x_report_date_to);
+                    reportDateFrom = DateTime.Parse(report.x_report_date_from);
+                    reportDateTo = DateTime.Parse(report.x_report_date_to);
                     LoggerManager.GetInstance().Information("Print X Report By Date Range");
-                    LoggerManager.GetInstance().Information("SendCommand(Rx0" + zReportDateFrom.ToString(DATE_FORMAT) +
-                                                            "0" + zReportDateTo.ToString(DATE_FORMAT));
-                    SendCommand("Rx0" + zReportDateFrom.ToString(DATE_FORMAT) + "0" +
-                                zReportDateTo.ToString(DATE_FORMAT));
+                    LoggerManager.GetInstance().Information("SendCommand(Rx0" + reportDateFrom.ToString(DATE_FORMAT) +
+                                                            "0" + reportDateTo.ToString(DATE_FORMAT));
+                    SendCommand("Rx0" + reportDateFrom.ToString(DATE_FORMAT) + "0" +
+                                reportDateTo.ToString(DATE_FORMAT));
                     break;
                 case "z_report_number_range":
                     LoggerManager.GetInstance().Information("Print Z Report By Numbre Range");
@@ -106,13 +106,13 @@ namespace LocalPrinting.Printers.HKA_80
                     SendCommand("RX" + report.x_report_number_from.ToString().LeftPadding(7, '0') + report.x_report_number_to.ToString().LeftPadding(7, '0'));
                     break;
                 case "reprint_invoice_report_date_range":
-                    zReportDateFrom = DateTime.Parse(report.reprint_invoice_report_date_from);
-                    zReportDateTo = DateTime.Parse(report.reprint_invoice_report_date_to);
+                    reportDateFrom = DateTime.Parse(report.reprint_invoice_report_date_from);
+                    reportDateTo = DateTime.Parse(report.reprint_invoice_report_date_to);
                     LoggerManager.GetInstance().Information(" Reprint Invoice By Date Range");
-                    LoggerManager.GetInstance().Information("SendCommand(Rf0" + zReportDateFrom.ToString(DATE_FORMAT) +
-                                                            "0" + zReportDateTo.ToString(DATE_FORMAT));
-                    SendCommand("Rf0" + zReportDateFrom.ToString(DATE_FORMAT) + "0" +
-                                zReportDateTo.ToString(DATE_FORMAT));
+                    LoggerManager.GetInstance().Information("SendCommand(Rf0" + reportDateFrom.ToString(DATE_FORMAT) +
+                                                            "0" + reportDateTo.ToString(DATE_FORMAT));
+                    SendCommand("Rf0" + reportDateFrom.ToString(DATE_FORMAT) + "0" +
+                                reportDateTo.ToString(DATE_FORMAT));
                     break;
                 case "reprint_invoice_report_number_range":
                     LoggerManager.GetInstance().Information(" Reprint Invoice By Number Range");
@@ -122,13 +122,13 @@ namespace LocalPrinting.Printers.HKA_80
                                 report.reprint_invoice_report_number_to.ToString().LeftPadding(7, '0'));
                     break;
                 case "reprint_credit_memo_report_date_range":
-                    zReportDateFrom = DateTime.Parse(report.reprint_credit_memo_report_date_from);
-                    zReportDateTo = DateTime.Parse(report.reprint_credit_memo_report_date_to);
+                    reportDateFrom = DateTime.Parse(report.reprint_credit_memo_report_date_from);
+                    reportDateTo = DateTime.Parse(report.reprint_credit_memo_report_date_to);
                     LoggerManager.GetInstance().Information(" Reprint Credit Memo By Date Range");
-                    LoggerManager.GetInstance().Information("SendCommand(Rc0" + zReportDateFrom.ToString(DATE_FORMAT) +
-                                                            "0" + zReportDateTo.ToString(DATE_FORMAT));
-                    SendCommand("Rc0" + zReportDateFrom.ToString(DATE_FORMAT) + "0" +
-                                zReportDateTo.ToString(DATE_FORMAT));
+                    LoggerManager.GetInstance().Information("SendCommand(Rc0" + reportDateFrom.ToString(DATE_FORMAT) +
+                                                            "0" + reportDateTo.ToString(DATE_FORMAT));
+                    SendCommand("Rc0" + reportDateFrom.ToString(DATE_FORMAT) + "0" +
+                                reportDateTo.ToString(DATE_FORMAT));
                     break;
                 case "reprint_credit_memo_report_number_range":
                     LoggerManager.GetInstance().Information(" Reprint Credit Memo By Number Range");
@@ -136,13 +136,13 @@ namespace LocalPrinting.Printers.HKA_80
                     SendCommand("RC" + report.reprint_credit_memo_report_number_from.ToString().LeftPadding(7, '0') + report.reprint_credit_memo_report_number_to.ToString().LeftPadding(7, '0'));
                     break;
                 case "reprint_debit_memo_report_date_range":
-                    zReportDateFrom = DateTime.Parse(report.reprint_debit_memo_report_date_from);
-                    zReportDateTo = DateTime.Parse(report.reprint_debit_memo_report_date_to);
+                    reportDateFrom = DateTime.Parse(report.reprint_debit_memo_report_date_from);
+                    reportDateTo = DateTime.Parse(report.reprint_debit_memo_report_date_to);
                     LoggerManager.GetInstance().Information(" Reprint Debit Memo By Date Range");
-                    LoggerManager.GetInstance().Information("SendCommand(Rd0" + zReportDateFrom.ToString(DATE_FORMAT) +
-                                                            "0" + zReportDateTo.ToString(DATE_FORMAT));
-                    SendCommand("Rd0" + zReportDateFrom.ToString(DATE_FORMAT) + "0" +
-                                zReportDateTo.ToString(DATE_FORMAT));
+                    LoggerManager.GetInstance().Information("SendCommand(Rd0" + reportDateFrom.ToString(DATE_FORMAT) +
+                                                            "0" + reportDateTo.ToString(DATE_FORMAT));
+                    SendCommand("Rd0" + reportDateFrom.ToString(DATE_FORMAT) + "0" +
+                                reportDateTo.ToString(DATE_FORMAT));
                     break;
                 case "reprint_debit_memo_report_number_range":
                     LoggerManager.GetInstance().Information(" Reprint Debit Memo By Number Range");
@@ -626,10 +626,10 @@ namespace LocalPrinting.Printers.HKA_80
 
                 if (sign != null)
                 {
-                    float dis = Math.Abs((float)invoiceLine.discount);
+                    float lineDiscount = Math.Abs((float)invoiceLine.discount);
                     // "##.00" prints no leading zero for values under 1, so 0.5 becomes ".50",
                     // which is then turned into "0050". Values of 100 or more produce five digits.
-                    string discount = dis.ToString("##.00").Replace(".", "").Replace(",", "").LeftPadding(4, '0');
+                    string discount = lineDiscount.ToString("##.00").Replace(".", "").Replace(",", "").LeftPadding(4, '0');
 
                     SendCommand("p" + sign + discount);
                 }
@@ -641,11 +641,11 @@ namespace LocalPrinting.Printers.HKA_80
         /// amount, padded to 16 digits. For example, lines of -3 and -1.5 give
         /// "q+0000000000000450". The bool parameter is not used.
         /// </summary>
-        private void PrintSurcharge(bool isPrintDiscount, DocumentReceiver invoicefooter)
+        private void PrintSurcharge(bool isPrintDiscount, DocumentReceiver document)
         {
-            LoggerManager.GetInstance().Information("Punto de Ventas: " + invoicefooter.invoice.pos_name);
+            LoggerManager.GetInstance().Information("Punto de Ventas: " + document.invoice.pos_name);
             float surcharge = 0;
-            foreach (InvoiceLine invoiceLine in invoicefooter.lines)
+            foreach (InvoiceLine invoiceLine in document.lines)
             {
                 if (invoiceLine.product_price * invoiceLine.quantity < 0)
                 {

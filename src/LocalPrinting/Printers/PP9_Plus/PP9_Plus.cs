@@ -500,7 +500,7 @@ namespace LocalPrinting.Printers.PP9_Plus
             string vendedor = invoiceHeader.invoice.sales_region_name;
             string documentNo = invoiceHeader.invoice.reversal_document_no;
             String documentDate = invoiceHeader.invoice.reversal_document_date;
-            string documentser = invoiceHeader.invoice.reversal_fiscal_printer_no;
+            string documentPrinterNo = invoiceHeader.invoice.reversal_fiscal_printer_no;
 
             SendCommand("iR*" + PrinterUtils.CutString(clientRif, 38).ToUpper());
             SendCommand("iS*" + PrinterUtils.CutString(clientName, 34).ToUpper());
@@ -572,9 +572,9 @@ namespace LocalPrinting.Printers.PP9_Plus
                     SendCommand("iD*" + PrinterUtils.CutString(documentDate, 10));
                 }
 
-                if (!String.IsNullOrEmpty(documentser))
+                if (!String.IsNullOrEmpty(documentPrinterNo))
                 {
-                    SendCommand("iI*" + PrinterUtils.CutString(documentser, 14).ToUpper());
+                    SendCommand("iI*" + PrinterUtils.CutString(documentPrinterNo, 14).ToUpper());
                 }
             }
         }
@@ -612,14 +612,14 @@ namespace LocalPrinting.Printers.PP9_Plus
         {
             if (footers.Count > 0)
             {
-                int maxHeaderLine = 9;
+                int maxFooterLine = 9;
                 int index = 0;
                 foreach (string footer in footers)
                 {
                     index++;
                     string text = PrinterUtils.CutString(footer, 40).ToUpper();
                     SendCommand("i0" + index.ToString() + text);
-                    if (index >= maxHeaderLine)
+                    if (index >= maxFooterLine)
                     {
                         return;
                     }
@@ -678,10 +678,10 @@ namespace LocalPrinting.Printers.PP9_Plus
                 }
                 if (discountSign != null)
                 {
-                    float lineamount = (float)Math.Abs(invoiceLine.discount);
+                    float lineDiscount = (float)Math.Abs(invoiceLine.discount);
                     // The field is padded to at least 4 digits. Values of 100 or more produce 5
                     // digits, because padding does not shorten a string.
-                    string discountAmount = PrinterUtils.LeftPadding(lineamount.ToString("##.00").Replace(".", "").Replace(",", ""), 4, '0');
+                    string discountAmount = PrinterUtils.LeftPadding(lineDiscount.ToString("##.00").Replace(".", "").Replace(",", ""), 4, '0');
                     SendCommand("p" + discountSign + discountAmount);
                 }
             }
@@ -692,19 +692,19 @@ namespace LocalPrinting.Printers.PP9_Plus
         /// with 16 digits. For example, a line of -2.5 x 2 gives "5.00" and is sent as
         /// "0000000000000500". The isPrintDiscount argument is not read.
         /// </summary>
-        private void PrintSurcharge(bool isPrintDiscount, DocumentReceiver invoicefooter)
+        private void PrintSurcharge(bool isPrintDiscount, DocumentReceiver document)
         {
-            LoggerManager.GetInstance().Information("Punto de Ventas: " + invoicefooter.invoice.pos_name);
+            LoggerManager.GetInstance().Information("Punto de Ventas: " + document.invoice.pos_name);
 
-            float TotalsurchargeAmount = 0;
-            foreach (InvoiceLine invoiceLine in invoicefooter.lines)
+            float totalSurchargeAmount = 0;
+            foreach (InvoiceLine invoiceLine in document.lines)
             {
                 if (invoiceLine.product_price * invoiceLine.quantity < 0)
-                    TotalsurchargeAmount = TotalsurchargeAmount + Math.Abs((float)invoiceLine.product_price * (float)invoiceLine.quantity);
+                    totalSurchargeAmount = totalSurchargeAmount + Math.Abs((float)invoiceLine.product_price * (float)invoiceLine.quantity);
             }
-            if (TotalsurchargeAmount != 0)
+            if (totalSurchargeAmount != 0)
             {
-                string surcharge = PrinterUtils.LeftPadding(string.Format("{0:.00}", TotalsurchargeAmount).Replace(".", "").Replace(",", ""), 16, '0');
+                string surcharge = PrinterUtils.LeftPadding(string.Format("{0:.00}", totalSurchargeAmount).Replace(".", "").Replace(",", ""), 16, '0');
                 SendCommand("q+" + surcharge);
             }
         }
@@ -805,15 +805,15 @@ namespace LocalPrinting.Printers.PP9_Plus
                 Dictionary<string, PaymentReference> dicPayments = GeneralUtils.GetGroupedPayments(document, isFBTTEnabled);
                 // The count of grouped payments, not of raw payments, decides between the single
                 // and multiple path.
-                double differencePaymentCount = dicPayments.Count;
-                if (differencePaymentCount == 0)
+                int groupedPaymentsCount = dicPayments.Count;
+                if (groupedPaymentsCount == 0)
                 {
                     SendCommand("101");
                     LoggerManager.GetInstance().Information("No payments... Send a simple payment");
                 }
                 else
                 {
-                    if (differencePaymentCount == 1)
+                    if (groupedPaymentsCount == 1)
                     {
                         KeyValuePair<string, PaymentReference> dicPayment = dicPayments.First();
                         PaymentReference paymentReference = dicPayment.Value;
@@ -825,24 +825,24 @@ namespace LocalPrinting.Printers.PP9_Plus
                         // digits. For example, 12.5 gives "12.50", then "1250", then
                         // "00000000000001250". Both comma and dot are removed, so the result does
                         // not depend on culture.
-                        string paymentAmount1 = string.Format("{0:0.00}", amount);
-                        paymentAmount1 = PrinterUtils.LeftPadding(paymentAmount1.Replace(",", "").Replace(".", ""), 17, '0');
+                        string formatPayment = string.Format("{0:0.00}", amount);
+                        formatPayment = PrinterUtils.LeftPadding(formatPayment.Replace(",", "").Replace(".", ""), 17, '0');
                         LoggerManager.GetInstance().Information("A simple payment: " + amount.ToString());
-                        SendCommand("2" + paymentCode + paymentAmount1);
+                        SendCommand("2" + paymentCode + formatPayment);
                     }
-                    else if (differencePaymentCount > 1)
+                    else if (groupedPaymentsCount > 1)
                     {
                         LoggerManager.GetInstance().Information("A Multiple payment");
-                        foreach (KeyValuePair<string, PaymentReference> paymentReference in dicPayments.OrderBy(i => i.Key))
+                        foreach (KeyValuePair<string, PaymentReference> pair in dicPayments.OrderBy(i => i.Key))
                         {
-                            PaymentReference paymentReference1 = paymentReference.Value;
-                            double amount = Math.Abs(paymentReference1.converted_amount);
+                            PaymentReference paymentReference = pair.Value;
+                            double amount = Math.Abs(paymentReference.converted_amount);
 
-                            string paymentCode = getPaymentCode(paymentReference1);
-                            LoggerManager.GetInstance().Information("Tender Type[" + paymentReference1.tender_type_value + "], Currency[" + paymentReference1.currency_code + "]");
-                            string paymentAmount2 = string.Format("{0:0.00}", amount);
-                            paymentAmount2 = PrinterUtils.LeftPadding(paymentAmount2.Replace(",", "").Replace(".", ""), 17, '0');
-                            SendCommand("2" + paymentCode + paymentAmount2);
+                            string paymentCode = getPaymentCode(paymentReference);
+                            LoggerManager.GetInstance().Information("Tender Type[" + paymentReference.tender_type_value + "], Currency[" + paymentReference.currency_code + "]");
+                            string formatPayment = string.Format("{0:0.00}", amount);
+                            formatPayment = PrinterUtils.LeftPadding(formatPayment.Replace(",", "").Replace(".", ""), 17, '0');
+                            SendCommand("2" + paymentCode + formatPayment);
                         }
                     }
                     double differenceAmount = GeneralUtils.GetDifferenceAmount(document, isFBTTEnabled);
@@ -859,9 +859,9 @@ namespace LocalPrinting.Printers.PP9_Plus
                         else
                         {
                             LoggerManager.GetInstance().Information("differenceAmount: " + differenceAmount.ToString());
-                            string paymentAmount3 = string.Format("{0:0.00}", differenceAmount);
-                            paymentAmount3 = PrinterUtils.LeftPadding(paymentAmount3.Replace(",", "").Replace(".", ""), 17, '0');
-                            SendCommand("2" + getPaymentCode("DPM", "VE") + paymentAmount3);
+                            string rest = string.Format("{0:0.00}", differenceAmount);
+                            rest = PrinterUtils.LeftPadding(rest.Replace(",", "").Replace(".", ""), 17, '0');
+                            SendCommand("2" + getPaymentCode("DPM", "VE") + rest);
                         }
                     }
                 }
